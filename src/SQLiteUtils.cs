@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using CubeDoc;
 using System.Data.SQLite;
 
 namespace CubeADriver
