@@ -156,9 +156,9 @@ namespace CubeADriver
             DateTime rv;
             try
             {
-                s = s.Replace(' ', '0');
+                string padded = s.Replace(' ', '0');
                 if (
-                      !(DateTime.TryParseExact(s, "yyyy/MM/dd", CU.DateTimeFormat, System.Globalization.DateTimeStyles.AllowLeadingWhite | System.Globalization.DateTimeStyles.AllowTrailingWhite | System.Globalization.DateTimeStyles.AllowInnerWhite | System.Globalization.DateTimeStyles.AssumeLocal, out rv) ||
+                      !(DateTime.TryParseExact(padded, "yyyy/MM/dd", CU.DateTimeFormat, System.Globalization.DateTimeStyles.AllowLeadingWhite | System.Globalization.DateTimeStyles.AllowTrailingWhite | System.Globalization.DateTimeStyles.AllowInnerWhite | System.Globalization.DateTimeStyles.AssumeLocal, out rv) ||
                         DateTime.TryParseExact(s, "yyyy/MM/dd HH:mm:ss", CU.DateTimeFormat, System.Globalization.DateTimeStyles.AllowLeadingWhite | System.Globalization.DateTimeStyles.AllowTrailingWhite | System.Globalization.DateTimeStyles.AllowInnerWhite | System.Globalization.DateTimeStyles.AssumeLocal, out rv)
                        )
                     )
@@ -182,6 +182,7 @@ namespace CubeADriver
         {
             char[] chBuffer = new char[256];
             chBuffer[0] = '\0';
+            if (r.IsDBNull(field)) return DateTime.Now;
             // GetChars reads the field as text. Anything past 256 characters is cut off, and the
             // cut text then fails to parse and falls back to now.
             long numCharsRead = r.GetChars(field, 0, chBuffer, 0, 256);
@@ -200,6 +201,7 @@ namespace CubeADriver
         {
             char[] chBuffer = new char[256];
             chBuffer[0] = '\0';
+            if (r.IsDBNull(field)) return DateTime.Now;
             long numCharsRead = r.GetChars(field, 0, chBuffer, 0, 256);
             if (numCharsRead > 0)
             {
@@ -216,6 +218,7 @@ namespace CubeADriver
         {
             char[] chBuffer = new char[256];
             chBuffer[0] = '\0';
+            if (r.IsDBNull(field)) return DateTime.Now;
             long numCharsRead = r.GetChars(field, 0, chBuffer, 0, 256);
             if (numCharsRead > 0)
             {

@@ -27,6 +27,8 @@ namespace CubeADriver.Tests
         {
             Assert.Equal(new DateTime(2020, 3, 5, 14, 7, 9), SQLiteUtils.SQLiteStringToDateTime("2020-03-05 14:07:09"));
             Assert.Equal(new DateTime(2021, 1, 2), SQLiteUtils.SQLiteStringToDateTime("2021-1-02"));
+            Assert.Equal(new DateTime(2020, 3, 5), SQLiteUtils.SQLiteStringToDate("2020-03-05 14:07:09"));
+            Assert.Equal(new DateTime(2020, 3, 5), SQLiteUtils.SQLiteStringToDate("2020- 3- 5"));
             Assert.Equal(new TimeSpan(0, 9, 5, 3, 250), SQLiteUtils.SQLiteStringToTime("09:05:03.25").TimeOfDay);
             Assert.Equal(new TimeSpan(9, 5, 3), SQLiteUtils.SQLiteStringToTime("09:05:03").TimeOfDay);
             Assert.Equal("2020-03-05 14:07:09", SQLiteUtils.DateTimeToSQLiteString(new DateTime(2020, 3, 5, 14, 7, 9)));
@@ -51,6 +53,9 @@ namespace CubeADriver.Tests
                     Assert.Equal(new DateTime(2020, 3, 5, 14, 7, 9), SQLiteUtils.SafeGetDateTime(r, 2));
                     Assert.Equal(new DateTime(2020, 3, 5), SQLiteUtils.SafeGetDate(r, 4));
                     Assert.Equal(new TimeSpan(9, 5, 3), SQLiteUtils.SafeGetTime(r, 3).TimeOfDay);
+                    AssertNearNow(SQLiteUtils.SafeGetDateTime(r, 0));
+                    AssertNearNow(SQLiteUtils.SafeGetDate(r, 0));
+                    AssertNearNow(SQLiteUtils.SafeGetTime(r, 0));
                 }
             }
         }
