@@ -46,7 +46,7 @@ namespace CubeADriver.Example
 
         private static void PrintJournal(SQLiteConnection db)
         {
-            if (!SQLiteUtils.CheckIfTableExists(db, "Journal"))
+            if (!SQLiteUtils.CheckIfJournalTablesExist(db))
             {
                 Console.WriteLine("No Journal table.");
                 return;

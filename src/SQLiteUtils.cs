@@ -180,9 +180,9 @@ namespace CubeADriver
         /// </summary>
         public static DateTime SafeGetTime(SQLiteDataReader r, int field)
         {
+            if (r.IsDBNull(field)) return DateTime.Now;
             char[] chBuffer = new char[256];
             chBuffer[0] = '\0';
-            if (r.IsDBNull(field)) return DateTime.Now;
             // GetChars reads the field as text. Anything past 256 characters is cut off, and the
             // cut text then fails to parse and falls back to now.
             long numCharsRead = r.GetChars(field, 0, chBuffer, 0, 256);
@@ -199,9 +199,9 @@ namespace CubeADriver
 
         public static DateTime SafeGetDate(SQLiteDataReader r, int field)
         {
+            if (r.IsDBNull(field)) return DateTime.Now;
             char[] chBuffer = new char[256];
             chBuffer[0] = '\0';
-            if (r.IsDBNull(field)) return DateTime.Now;
             long numCharsRead = r.GetChars(field, 0, chBuffer, 0, 256);
             if (numCharsRead > 0)
             {
@@ -216,9 +216,9 @@ namespace CubeADriver
 
         public static DateTime SafeGetDateTime(SQLiteDataReader r, int field)
         {
+            if (r.IsDBNull(field)) return DateTime.Now;
             char[] chBuffer = new char[256];
             chBuffer[0] = '\0';
-            if (r.IsDBNull(field)) return DateTime.Now;
             long numCharsRead = r.GetChars(field, 0, chBuffer, 0, 256);
             if (numCharsRead > 0)
             {
