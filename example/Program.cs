@@ -20,9 +20,9 @@ namespace CubeADriver.Example
             }
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             bool isNew = !File.Exists(args[0]);
-            SQLiteConnectionStringBuilder connection = new SQLiteConnectionStringBuilder();
-            connection.DataSource = args[0];
-            using (SQLiteConnection db = new SQLiteConnection(connection.ConnectionString))
+            SQLiteConnectionStringBuilder connectionString = new SQLiteConnectionStringBuilder();
+            connectionString.DataSource = args[0];
+            using (SQLiteConnection db = new SQLiteConnection(connectionString.ConnectionString))
             {
                 db.Open();
                 if (isNew)

@@ -190,10 +190,10 @@ namespace CubeADriver
             {
                 // Column positions are read once from the reader, before the first Read, and
                 // reused for every row.
-                Table_CADEntities i = new Table_CADEntities(r);
+                Table_CADEntities fieldIndices = new Table_CADEntities(r);
                 while (r.Read())
                 {
-                    ContentValues cv = i.GetValuesFromDB(r);
+                    ContentValues cv = fieldIndices.GetValuesFromDB(r);
                     if (!skipDeleted || !cv.Deleted) lcv.Add(cv);                    
                 }
             }
