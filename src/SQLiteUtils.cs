@@ -31,9 +31,8 @@ namespace CubeADriver
         {
             try
             { 
-                string query = "select count(*) as c from sqlite_master where type ='table' and name = @name;";
                 SQLiteCommand cmd = db.CreateCommand();
-                cmd.CommandText = query;
+                cmd.CommandText = "select count(*) as c from sqlite_master where type ='table' and name = @name;";
                 // The name is passed as a parameter rather than joined into the SQL text, and it
                 // is trimmed first, so " Journal " matches Journal.
                 cmd.Parameters.AddWithValue("@name", name.Trim());
@@ -169,8 +168,7 @@ namespace CubeADriver
                 rv = DateTime.Now;
             }
             // Done after the catch so that every path, fallback included, returns only a date.
-            rv = rv.Date;
-            return rv;
+            return rv.Date;
         }
         #endregion
         #region safe-get-field

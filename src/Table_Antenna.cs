@@ -104,8 +104,7 @@ namespace CubeADriver
                     r.Read();
                     // Column positions come from the reader, so the lookup does not depend on the
                     // column order that "Select *" returns.
-                    Table_Antenna SQLiteAntArt = new Table_Antenna(r);
-                    cv = SQLiteAntArt.GetValuesFromDB(r);
+                    cv = new Table_Antenna(r).GetValuesFromDB(r);
                 }                
                 r.Close();
                 cmd.Dispose();

@@ -154,8 +154,7 @@ namespace CubeADriver
                     InitFieldIndicesFromQuery(r);
                     while (r.Read())
                     {
-                        ContentValues cv = GetValuesFromDB(r);
-                        vertices.Add(cv);
+                        vertices.Add(GetValuesFromDB(r));
                     }
                 }
                 r.Close();

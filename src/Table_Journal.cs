@@ -257,7 +257,7 @@ namespace CubeADriver
 				ParamF14 = Double.NaN;
 				ParamF15 = Double.NaN;
 				ParamF16 = Double.NaN;
-				InfoFlags = 0;
+				InfoFlags = ifNone;
 				ParamL1 = -1;
 				ParamL2 = -1;
 				ParamL3 = -1;
@@ -368,8 +368,7 @@ namespace CubeADriver
 
 					while (r.Read() == true)
 					{
-						ContentValues cv = GetValuesFromDB(r, fi_j);
-						ret.Add(cv);
+						ret.Add(GetValuesFromDB(r, fi_j));
 					}
 				}
 				// The reader is closed before the command is disposed.
