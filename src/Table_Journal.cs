@@ -100,12 +100,12 @@ namespace CubeADriver
 			"ParamL4 INT DEFAULT -1);";
 
 		// for ActionClass
+		/// <summary>
+		/// These numbers are stored in the ActionClass column, so changing them would misread
+		/// journals already saved.
+		/// </summary>
 		public enum Sql_Journal_ActionClass
 		{
-			/// <summary>
-			/// These numbers are stored in the ActionClass column, so changing them would misread
-			/// journals already saved.
-			/// </summary>
 			Invalid = 0,
 			ManualInputOrImport = 100,
 			GPS = 200,
@@ -113,12 +113,12 @@ namespace CubeADriver
 		}
 
 		// for ActionType
+		/// <summary>
+		/// These numbers are stored in the ActionType column and must stay stable for existing
+		/// databases.
+		/// </summary>
 		public enum Sql_Journal_ActionType
 		{
-			/// <summary>
-			/// These numbers are stored in the ActionType column and must stay stable for existing
-			/// databases.
-			/// </summary>
 			Invalid = 0,
 			Point = 1,
 			StationOnPoint_OriToPoint = 100,
