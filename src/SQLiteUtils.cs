@@ -261,11 +261,12 @@ namespace CubeADriver
         public static long ExecuteInsert(string sql, SQLiteConnection sqlDB)
         {
             long inserted_id = -1;//invalid
+            SQLiteTransaction transaction = null;
             try
             {
-                // BeginTransaction throws if the connection already has an open transaction, and
-                // that case also ends in -1.
-                SQLiteTransaction transaction = sqlDB.BeginTransaction();
+                // If the connection already has an open transaction, this one nests inside it, and
+                // the row is only stored when that outer transaction commits.
+                transaction = sqlDB.BeginTransaction();
                 SQLiteCommand cmd = sqlDB.CreateCommand();
                 cmd.CommandText = sql;
                 cmd.CommandType = System.Data.CommandType.Text;
@@ -287,6 +288,8 @@ namespace CubeADriver
             catch (Exception)
             {
                 inserted_id = -1;
+                // Disposing a transaction that was not committed rolls it back.
+                if (transaction != null) transaction.Dispose();
             }
             return inserted_id;
         }

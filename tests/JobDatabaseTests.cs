@@ -54,6 +54,7 @@ namespace CubeADriver.Tests
                 Assert.Equal(1, SQLiteUtils.ExecuteInsert("INSERT INTO Antenna (ID) VALUES ('A');", db));
                 Assert.Equal(2, SQLiteUtils.ExecuteInsert("INSERT INTO Antenna (ID) VALUES ('B');", db));
                 Assert.Equal(-1, SQLiteUtils.ExecuteInsert("INSERT INTO Unknown (ID) VALUES ('C');", db));
+                Assert.True(db.AutoCommit);
                 Assert.Equal(-1, SQLiteUtils.ExecuteInsert("UPDATE Antenna SET Type = 'x' WHERE ID = 'none';", db));
             }
         }
