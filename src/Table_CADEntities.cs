@@ -183,18 +183,22 @@ namespace CubeADriver
         public static List<ContentValues> LoadAllValues(SQLiteConnection sqlDB, bool skipDeleted = true )
         {
             List<ContentValues> lcv = new List<ContentValues>();
-            SQLiteCommand cmd = sqlDB.CreateCommand();
-            cmd.CommandText = "Select * FROM CADEntities;";
-            SQLiteDataReader r = cmd.ExecuteReader();
-            if (r.HasRows)
+            using (SQLiteCommand cmd = sqlDB.CreateCommand())
             {
-                // Column positions are read once from the reader, before the first Read, and
-                // reused for every row.
-                Table_CADEntities fieldIndices = new Table_CADEntities(r);
-                while (r.Read())
+                cmd.CommandText = "Select * FROM CADEntities;";
+                using (SQLiteDataReader r = cmd.ExecuteReader())
                 {
-                    ContentValues cv = fieldIndices.GetValuesFromDB(r);
-                    if (!skipDeleted || !cv.Deleted) lcv.Add(cv);                    
+                    if (r.HasRows)
+                    {
+                        // Column positions are read once from the reader, before the first Read, and
+                        // reused for every row.
+                        Table_CADEntities fieldIndices = new Table_CADEntities(r);
+                        while (r.Read())
+                        {
+                            ContentValues cv = fieldIndices.GetValuesFromDB(r);
+                            if (!skipDeleted || !cv.Deleted) lcv.Add(cv);                    
+                        }
+                    }
                 }
             }
             return lcv;

@@ -92,6 +92,11 @@ namespace CubeADriver.Tests
                 Assert.Equal(42, entity.ColorID);
                 Assert.True(entity.Closed);
                 Assert.Equal(2, Table_CADEntities.LoadAllValues(db, false).Count);
+
+                // A value that fails to read must not leave the table locked.
+                Execute(db, "INSERT INTO CADEntities (EntType) VALUES ('bad');");
+                Assert.Throws<InvalidCastException>(() => Table_CADEntities.LoadAllValues(db));
+                Execute(db, "DROP TABLE CADEntities;");
             }
         }
 
