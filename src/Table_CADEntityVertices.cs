@@ -144,20 +144,22 @@ namespace CubeADriver
             SQLiteCommand cmd = sqlDB.CreateCommand();
             cmd.CommandText = sqlQuery;
             cmd.CommandType = System.Data.CommandType.Text;
-            SQLiteDataReader r = cmd.ExecuteReader();
-            if (r != null)
+            using (SQLiteDataReader r = cmd.ExecuteReader())
             {
-                if (r.HasRows)
+                if (r != null)
                 {
-                    // This resets the column positions on this instance, so one instance must not
-                    // be shared across overlapping reads.
-                    InitFieldIndicesFromQuery(r);
-                    while (r.Read())
+                    if (r.HasRows)
                     {
-                        vertices.Add(GetValuesFromDB(r));
+                        // This resets the column positions on this instance, so one instance must not
+                        // be shared across overlapping reads.
+                        InitFieldIndicesFromQuery(r);
+                        while (r.Read())
+                        {
+                            vertices.Add(GetValuesFromDB(r));
+                        }
                     }
+                    r.Close();
                 }
-                r.Close();
             }
             cmd.Dispose();
             return vertices;

@@ -356,23 +356,25 @@ namespace CubeADriver
 			SQLiteCommand sqlCmd = sqlDB.CreateCommand();
 			sqlCmd.CommandText = sql;
 			sqlCmd.CommandType = System.Data.CommandType.Text;
-			SQLiteDataReader r = sqlCmd.ExecuteReader();
-			if (r != null)
+			using (SQLiteDataReader r = sqlCmd.ExecuteReader())
 			{
-				// For an empty result, no ordinals are looked up and an empty list is returned.
-				if (r.HasRows == true)
+				if (r != null)
 				{
-					// Column ordinals are resolved once for the query and reused for every row.
-					// This only works because all rows of one reader share the same column layout.
-					Table_Journal fi_j = new Table_Journal(r);
-
-					while (r.Read() == true)
+					// For an empty result, no ordinals are looked up and an empty list is returned.
+					if (r.HasRows == true)
 					{
-						ret.Add(GetValuesFromDB(r, fi_j));
+						// Column ordinals are resolved once for the query and reused for every row.
+						// This only works because all rows of one reader share the same column layout.
+						Table_Journal fi_j = new Table_Journal(r);
+
+						while (r.Read() == true)
+						{
+							ret.Add(GetValuesFromDB(r, fi_j));
+						}
 					}
+					// The reader is closed before the command is disposed.
+					r.Close();
 				}
-				// The reader is closed before the command is disposed.
-				r.Close();
 			}
 
 			sqlCmd.Dispose();
